@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ArmComponent : PartObject
+{
+    public Arm armData;
+
+    public override BodyPart GetBodyPart()
+    {
+        return armData;
+    }
+}

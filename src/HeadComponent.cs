@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HeadComponent : PartObject
+{
+    public Head head;
+
+    public override BodyPart GetBodyPart()
+    {
+        return head;
+    }
+}

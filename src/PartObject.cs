@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PartObject : MonoBehaviour
+{
+    public virtual BodyPart GetBodyPart() { return null;}
+}
