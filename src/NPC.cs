@@ -145,6 +145,7 @@ public class NPC : MonoBehaviour
 
         StopAllCoroutines();
         isWaiting = false;
+        waitCoroutine = null;
 
         var houses = FindObjectsOfType<NightHouse>();
 
@@ -467,6 +468,8 @@ public class NPC : MonoBehaviour
         {
             agent.isStopped = state;
             StopAllCoroutines();
+            isWaiting = false;
+            waitCoroutine = null;
         }
         else
         {

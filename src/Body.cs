@@ -1,0 +1,8 @@
+public enum Body
+{
+    LeftArm,
+    RightArm,
+    LeftLeg,
+    RightLeg,
+    Head
+}

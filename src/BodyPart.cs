@@ -1,0 +1,5 @@
+[System.Serializable]
+public class BodyPart
+{
+    public float currentHealth = 100;
+}
