@@ -11,6 +11,7 @@ using UnityEngine.UI;
 // The host's part: Unity would load the scene and run the frames; here the commands on standard input drive them
 Engine.Register("MainScene", MainScene.Build);
 SceneManager.LoadScene("MainScene");
+MainScene.Run(0.1f); // the first frame, as Unity runs it after loading
 for (string line; (line = Console.ReadLine()) != null;)
 {
     try
