@@ -65,7 +65,6 @@ namespace UnityEngine
             this.name = name;
             Engine.objects.Add(this);
             transform = (Transform)Attach(types.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform());
-            foreach (var type in types.Where(t => t != typeof(RectTransform))) AddComponent(type);
         }
 
         public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.activeSelf && g.tag == tag);
