@@ -146,6 +146,7 @@ public class NPC : MonoBehaviour
         StopAllCoroutines();
         isWaiting = false;
         waitCoroutine = null;
+        state = NPCState.Classic;
 
         var houses = FindObjectsOfType<NightHouse>();
 
@@ -474,6 +475,8 @@ public class NPC : MonoBehaviour
         else
         {
             agent.isStopped = false;
+            if (this.state == NPCState.Danger)
+                dangerTimerCoroutine = StartCoroutine(DangerTimer());
         }
 
 

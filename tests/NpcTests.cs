@@ -75,6 +75,7 @@ public class NpcTests : SceneTest
     public void HitNpcRunsAwayThenWalksAgainAndDiesAtZeroHp()
     {
         var npc = Town();
+        npc.hp = 4;
         Engine.Set(npc, "dangerDuration", 1f);
         float before = Vector3.Distance(npc.transform.position, player.transform.position);
         npc.GetDamage(player.transform, 1);
@@ -83,7 +84,17 @@ public class NpcTests : SceneTest
         Assert.True(Vector3.Distance(npc.transform.position, player.transform.position) > before + 1);
         MainScene.Run(1f);
         Assert.Equal(NPCState.Classic, npc.state);
+        // A talk or the night stopped the danger timer, and the NPC fled for ever
+        var collider = player.GetComponent<Collider>();
+        npc.GetDamage(player.transform, 1);
+        npc.gameObject.SendMessage("OnTriggerEnter", collider);
+        npc.gameObject.SendMessage("OnTriggerExit", collider);
+        MainScene.Run(1.5f);
+        Assert.Equal(NPCState.Classic, npc.state);
+        npc.GetDamage(player.transform, 1);
         WorldManager.Instance.StartNight();
+        MainScene.Run(8f);
+        Assert.Equal(house.transform.position, npc.transform.position);
         Assert.False(house.HasFreeSlot);
         npc.GetDamage(player.transform, 1);
         Assert.True(npc == null);
