@@ -51,7 +51,7 @@ public class CharacterMenu : MonoBehaviour
 
     public GameObject player;
 
-    PlayerMovement plp;
+    PlayerMovement playerMovement;
 
     private bool opened = false;
 
@@ -61,7 +61,7 @@ public class CharacterMenu : MonoBehaviour
             hiddenX,
             0
         );
-        plp = player.GetComponent<PlayerMovement>();
+        playerMovement = player.GetComponent<PlayerMovement>();
     }
 
     void Update()
@@ -79,11 +79,11 @@ public class CharacterMenu : MonoBehaviour
     public void UpdateProcent()
     {
         Debug.Log("Procent Update");
-        LeftArmProcent.text = plp.leftArm.currentHealth + "%";
-        LeftLegProcent.text = plp.leftLeg.currentHealth + "%";
-        RightArmProcent.text = plp.rightArm.currentHealth + "%";
-        RightLegProcent.text = plp.rightLeg.currentHealth + "%";
-        HeadProcent.text = plp.head.currentHealth + "%";
+        LeftArmProcent.text = playerMovement.leftArm.currentHealth + "%";
+        LeftLegProcent.text = playerMovement.leftLeg.currentHealth + "%";
+        RightArmProcent.text = playerMovement.rightArm.currentHealth + "%";
+        RightLegProcent.text = playerMovement.rightLeg.currentHealth + "%";
+        HeadProcent.text = playerMovement.head.currentHealth + "%";
     }
 
     private void Toggle()

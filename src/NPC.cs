@@ -408,9 +408,9 @@ public class NPC : MonoBehaviour
             return;
         }
 
-        Vector3 qwe = (transform.position - attacker.position).normalized;
+        Vector3 runDirection = (transform.position - attacker.position).normalized;
         NavMeshHit hit;
-        if (NavMesh.SamplePosition(transform.position + qwe * runDistance, out hit, 10f, NavMesh.AllAreas))
+        if (NavMesh.SamplePosition(transform.position + runDirection * runDistance, out hit, 10f, NavMesh.AllAreas))
         {
             if (IsAgentReady())
                 agent.SetDestination(hit.position);
