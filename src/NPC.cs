@@ -463,11 +463,11 @@ public class NPC : MonoBehaviour
         dangerTimerCoroutine = StartCoroutine(DangerTimer());
     }
 
-    public void AgentChange(bool state)
+    public void AgentChange(bool stop)
     {
-        if (state)//player идет нпс останавливает
+        if (stop)//player идет нпс останавливает
         {
-            agent.isStopped = state;
+            agent.isStopped = stop;
             StopAllCoroutines();
             isWaiting = false;
             waitCoroutine = null;
@@ -475,7 +475,7 @@ public class NPC : MonoBehaviour
         else
         {
             agent.isStopped = false;
-            if (this.state == NPCState.Danger)
+            if (state == NPCState.Danger)
                 dangerTimerCoroutine = StartCoroutine(DangerTimer());
         }
 
